@@ -1,0 +1,12 @@
+namespace NorriTia.Common
+{
+    /// <summary>
+    /// Severity levels for log entries.
+    /// </summary>
+    public enum LogType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

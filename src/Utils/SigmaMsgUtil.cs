@@ -1,0 +1,121 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Web;
+using NorriTia.Common;
+using NorriTia.Model.Socket;
+
+namespace NorriTia.Utils
+{
+  class SigmaMsgUtil
+  {
+    public static JObject ParseMsg(byte[] _buffer, int receiveLen)
+    {
+      JObject jObject = new JObject();
+      if (receiveLen > 0 && _buffer.Length > 0)
+      {
+        int offset = 0;
+        byte[] buff = new byte[4];
+
+        //  magic
+        Array.Copy(_buffer, offset, buff, 0, buff.Length);
+        int magic = ByteHelper.ReadIntFromStream(buff);
+        if (magic != CustomMessageHeader.SYS_MAGIC)
+        {
+          Log.Error("[ParseMsg] Invalid message: magic.");
+          return jObject;
+        }
+        offset += buff.Length;
+
+        // version
+        buff = new byte[2];
+        Array.Copy(_buffer, offset, buff, 0, buff.Length);
+        short version = ByteHelper.ReadShortFromStream(buff);
+        offset += buff.Length;
+
+        // reserved
+        buff = new byte[2];
+        Array.Copy(_buffer, offset, buff, 0, buff.Length);
+        short reserved = ByteHelper.ReadShortFromStream(buff);
+        offset += buff.Length;
+
+        // total
+        buff = new byte[4];
+        Array.Copy(_buffer, offset, buff, 0, buff.Length);
+        int total = ByteHelper.ReadIntFromStream(buff);
+        if (total > 0)
+        {
+          try
+          {
+            offset += buff.Length;
+
+            // cmd
+            buff = new byte[4];
+            Array.Copy(_buffer, offset, buff, 0, buff.Length);
+            int cmd = ByteHelper.ReadIntFromStream(buff);
+            jObject.Add("command", cmd);
+            offset += buff.Length;
+
+            // offset
+            buff = new byte[4];
+            Array.Copy(_buffer, offset, buff, 0, buff.Length);
+            int offsetTemp = ByteHelper.ReadIntFromStream(buff);
+            offset += buff.Length;
+
+            // length
+            buff = new byte[4];
+            Array.Copy(_buffer, offset, buff, 0, buff.Length);
+            int length = ByteHelper.ReadIntFromStream(buff);
+            offset += buff.Length;
+
+            // data
+            buff = new byte[total - 4 - 4 - 4];
+            Array.Copy(_buffer, offset, buff, 0, buff.Length);
+            string msg = Encoding.UTF8.GetString(buff);
+            jObject.Add("message", msg);
+          }
+          catch (Exception err)
+          {
+            Log.Error("[ParseMsg] The message format is incorrect." + err.ToString());
+          }
+        }
+      }
+      else
+      {
+        Log.Warning("[ParseMsg] The message is empty.");
+      }
+      return jObject;
+    }
+
+    public static byte[] MaskMsg(int command, string msg)
+    {
+      string test = HttpUtility.UrlEncode(msg, Encoding.UTF8);
+      byte[] msgByte = Encoding.GetEncoding("UTF-8").GetBytes(test);
+
+      CustomMessageHeader header = new CustomMessageHeader();
+      header.length = msgByte.Length;
+
+      MemoryStream memoryStream;
+      using (memoryStream = new MemoryStream())
+      {
+        // header
+        ByteHelper.WriteIntToStream(memoryStream, header.magic);
+        ByteHelper.WriteShortToStream(memoryStream, header.version);
+        ByteHelper.WriteShortToStream(memoryStream, header.reserved);
+        ByteHelper.WriteIntToStream(memoryStream, 12 + header.length);
+
+        // body
+        ByteHelper.WriteIntToStream(memoryStream, command);
+        ByteHelper.WriteIntToStream(memoryStream, 0);
+        ByteHelper.WriteIntToStream(memoryStream, msgByte.Length);
+        // msg
+        memoryStream.Write(msgByte, 0, msgByte.Length);
+      }
+
+      return memoryStream.ToArray();
+    }
+
+  }
+}

@@ -1,0 +1,12 @@
+namespace NorriTia.View
+{
+    /// <summary>
+    /// How link message text is shown.
+    /// </summary>
+    public enum LinkMsgType
+    {
+        Str,
+        StrAppend,
+        Url
+    }
+}
