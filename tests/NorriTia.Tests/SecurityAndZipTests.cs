@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
+using NorriTia.Utils;
+using Xunit;
+
+namespace NorriTia.Tests
+{
+    public class SecurityAndZipTests
+    {
+        [Fact]
+        public void AesRoundTripsWithAStringKey()
+        {
+            string encrypted = SecurityTool.AES.AesEncrypt("密码 pass!", "0123456789abcdef");
+
+            Assert.NotEqual("密码 pass!", encrypted);
+            Assert.Equal("密码 pass!", SecurityTool.AES.AesDecrypt(encrypted, "0123456789abcdef"));
+        }
+
+        [Fact]
+        public void AesDecryptsAHexStringMadeWithTheBuiltInKey()
+        {
+            byte[] cipher = Convert.FromBase64String(SecurityTool.AES.AesEncrypt("123qwe!@#", new byte[16]));
+            string hex = BitConverter.ToString(cipher).Replace("-", "").ToLower();
+
+            Assert.Equal("123qwe!@#", SecurityTool.AES.AesDecrypt(hex));
+        }
+
+        private static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "norritia-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void PackedFolderUnpacksToTheSameFiles()
+        {
+            string source = TempDir(), target = TempDir(), zip = Path.Combine(TempDir(), "pack.zip");
+            File.WriteAllText(Path.Combine(source, "a.txt"), "first");
+            Directory.CreateDirectory(Path.Combine(source, "sub"));
+            File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "second");
+
+            SharpZip.PackFiles(zip, source);
+
+            Assert.True(SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar));
+            Assert.Equal("first", File.ReadAllText(Path.Combine(target, "a.txt")));
+            Assert.Equal("second", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+        }
+
+        [Fact]
+        public void EntryClimbingOutOfTheTargetIsNotWritten()
+        {
+            string root = TempDir(), target = Path.Combine(root, "target"), zip = Path.Combine(root, "evil.zip");
+            using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
+            {
+                foreach (string name in new[] { "good.txt", "../evil.txt" })
+                {
+                    stream.PutNextEntry(new ZipEntry(name));
+                    byte[] data = Encoding.UTF8.GetBytes(name);
+                    stream.Write(data, 0, data.Length);
+                }
+            }
+
+            SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar);
+
+            Assert.True(File.Exists(Path.Combine(target, "good.txt")));
+            Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+        }
+    }
+}
