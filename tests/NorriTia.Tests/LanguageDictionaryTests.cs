@@ -55,7 +55,7 @@ namespace NorriTia.Tests
             Dictionary<string, string> zh = Load("zh_CN"), en = Load("en_US");
 
             Assert.Equal(zh.Keys.OrderBy(k => k), en.Keys.OrderBy(k => k));
-            Assert.Empty(zh.Keys.Where(k => Placeholders(zh[k]) != Placeholders(en[k])));
+            Assert.DoesNotContain(zh.Keys, k => Placeholders(zh[k]) != Placeholders(en[k]));
         }
 
         [Fact]
@@ -65,7 +65,7 @@ namespace NorriTia.Tests
             List<string> keys = KeysTheCodeNames().ToList();
 
             Assert.Contains("tcc.device.manager.message.adb.scan.nofound", keys);
-            Assert.Empty(keys.Where(k => !zh.ContainsKey(k) || !en.ContainsKey(k)));
+            Assert.DoesNotContain(keys, k => !zh.ContainsKey(k) || !en.ContainsKey(k));
             Assert.Equal(3, Placeholders(en["tcc.device.manager.message.usb.device.arrival"]));
         }
     }
