@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using NorriTia.Utils;
@@ -28,46 +27,59 @@ namespace NorriTia.Tests
             Assert.Equal("123qwe!@#", SecurityTool.AES.AesDecrypt(hex));
         }
 
-        private static string TempDir()
+        private static void InTempDir(Action<string> test)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "norritia-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
+            string root = Path.Combine(Path.GetTempPath(), "norritia-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            try
+            {
+                test(root);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
         }
 
         [Fact]
         public void PackedFolderUnpacksToTheSameFiles()
         {
-            string source = TempDir(), target = TempDir(), zip = Path.Combine(TempDir(), "pack.zip");
-            File.WriteAllText(Path.Combine(source, "a.txt"), "first");
-            Directory.CreateDirectory(Path.Combine(source, "sub"));
-            File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "second");
+            InTempDir(root =>
+            {
+                string source = Path.Combine(root, "source"), target = Path.Combine(root, "target"), zip = Path.Combine(root, "pack.zip");
+                Directory.CreateDirectory(Path.Combine(source, "sub"));
+                File.WriteAllText(Path.Combine(source, "a.txt"), "first");
+                File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "second");
 
-            SharpZip.PackFiles(zip, source);
+                SharpZip.PackFiles(zip, source);
 
-            Assert.True(SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar));
-            Assert.Equal("first", File.ReadAllText(Path.Combine(target, "a.txt")));
-            Assert.Equal("second", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+                Assert.True(SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar));
+                Assert.Equal("first", File.ReadAllText(Path.Combine(target, "a.txt")));
+                Assert.Equal("second", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+            });
         }
 
         [Fact]
         public void EntryClimbingOutOfTheTargetIsNotWritten()
         {
-            string root = TempDir(), target = Path.Combine(root, "target"), zip = Path.Combine(root, "evil.zip");
-            using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
+            InTempDir(root =>
             {
-                foreach (string name in new[] { "good.txt", "../evil.txt" })
+                string target = Path.Combine(root, "target"), zip = Path.Combine(root, "evil.zip");
+                using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
                 {
-                    stream.PutNextEntry(new ZipEntry(name));
-                    byte[] data = Encoding.UTF8.GetBytes(name);
-                    stream.Write(data, 0, data.Length);
+                    foreach (string name in new[] { "good.txt", "../evil.txt" })
+                    {
+                        stream.PutNextEntry(new ZipEntry(name));
+                        byte[] data = Encoding.UTF8.GetBytes(name);
+                        stream.Write(data, 0, data.Length);
+                    }
                 }
-            }
 
-            SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar);
+                SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar);
 
-            Assert.True(File.Exists(Path.Combine(target, "good.txt")));
-            Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+                Assert.True(File.Exists(Path.Combine(target, "good.txt")));
+                Assert.False(File.Exists(Path.Combine(root, "evil.txt")));
+            });
         }
     }
 }
