@@ -45,9 +45,11 @@ namespace NorriTia.Utils
             }
             catch (Exception e)
             {
+                // A part read is not handed on: the next write would rewrite the file from it and
+                // lose the settings not read.
                 Log.Error(e);
+                throw;
             }
-            // After a read error this holds only the lines read before it, possibly none.
             return list;
         }
 

@@ -11,16 +11,19 @@ namespace NorriTia.Utils
     /// </summary>
     /// <param name="filename">生成文件的完整路径</param>
     /// <param name="directory">被压缩文件或文件夹的完整路径</param>
-    public static void PackFiles(string filename, string directory)
+    /// <returns>false when the archive could not be made</returns>
+    public static bool PackFiles(string filename, string directory)
     {
       try
       {
         FastZip fr = new FastZip();
         fr.CreateEmptyDirectories = true;
         fr.CreateZip(filename, directory, true, "");
+        return true;
       }
       catch (Exception)
       {
+        return false;
       }
 
     }
@@ -46,21 +49,21 @@ namespace NorriTia.Utils
         {
           string directoryName = Path.GetDirectoryName(theEntry.Name);
           string fileName = Path.GetFileName(theEntry.Name);
-          if (!IsUnder(root, dir + theEntry.Name))
+          if (!IsUnder(root, Path.Combine(dir, theEntry.Name)))
           {
             continue;
           }
           if (directoryName != String.Empty)
           {
-            if (!IsUnder(root, dir + directoryName))
+            if (!IsUnder(root, Path.Combine(dir, directoryName)))
             {
               continue;
             }
-            Directory.CreateDirectory(dir + directoryName);
+            Directory.CreateDirectory(Path.Combine(dir, directoryName));
           }
           if (fileName != String.Empty)
           {
-            streamWriter = File.Create(dir + theEntry.Name);
+            streamWriter = File.Create(Path.Combine(dir, theEntry.Name));
 
             int size = 2048;
             byte[] data = new byte[2048];

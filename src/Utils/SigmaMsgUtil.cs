@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using System.Web;
 using NorriTia.Common;
@@ -45,7 +46,9 @@ namespace NorriTia.Utils
         buff = new byte[4];
         Array.Copy(_buffer, offset, buff, 0, buff.Length);
         int total = ByteHelper.ReadIntFromStream(buff);
-        if (total > 0)
+        // The whole frame must lie within what was received; bytes past receiveLen are left over
+        // from an earlier message.
+        if (total > 0 && 12 + total <= receiveLen)
         {
           try
           {
@@ -115,6 +118,47 @@ namespace NorriTia.Utils
       }
 
       return memoryStream.ToArray();
+    }
+
+    /// <summary>
+    /// Reads from socket until buffer holds one whole frame (the 12-byte header and the total it
+    /// declares) and returns that frame. Bytes after it stay at the front of buffer, counted by
+    /// received, for the next call. A header that declares more than buffer can hold hands on all
+    /// that is held, for ParseMsg to reject. Null once the peer has closed the connection.
+    /// </summary>
+    public static byte[] ReceiveFrame(Socket socket, byte[] buffer, ref int received)
+    {
+      int frameLength;
+      while ((frameLength = FrameLength(buffer, received)) == 0)
+      {
+        int length = socket.Receive(buffer, received, buffer.Length - received, SocketFlags.None);
+        if (length <= 0)
+        {
+          return null;
+        }
+        received += length;
+      }
+      byte[] frame = new byte[frameLength];
+      Array.Copy(buffer, frame, frameLength);
+      received -= frameLength;
+      Array.Copy(buffer, frameLength, buffer, 0, received);
+      return frame;
+    }
+
+    private static int FrameLength(byte[] buffer, int received)
+    {
+      if (received < 12)
+      {
+        return 0;
+      }
+      byte[] buff = new byte[4];
+      Array.Copy(buffer, 8, buff, 0, buff.Length);
+      int total = ByteHelper.ReadIntFromStream(buff);
+      if (total < 0 || total > buffer.Length - 12)
+      {
+        return received;
+      }
+      return 12 + total <= received ? 12 + total : 0;
     }
 
   }

@@ -51,11 +51,15 @@ namespace NorriTia.Tests
                 File.WriteAllText(Path.Combine(source, "a.txt"), "first");
                 File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "second");
 
-                SharpZip.PackFiles(zip, source);
+                Assert.True(SharpZip.PackFiles(zip, source));
+                Assert.False(SharpZip.PackFiles(Path.Combine(root, "missing", "pack.zip"), source));
 
-                Assert.True(SharpZip.UnpackFiles(zip, target + Path.DirectorySeparatorChar));
-                Assert.Equal("first", File.ReadAllText(Path.Combine(target, "a.txt")));
-                Assert.Equal("second", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+                foreach (string folder in new[] { target + Path.DirectorySeparatorChar, target + "2" })
+                {
+                    Assert.True(SharpZip.UnpackFiles(zip, folder));
+                    Assert.Equal("first", File.ReadAllText(Path.Combine(folder, "a.txt")));
+                    Assert.Equal("second", File.ReadAllText(Path.Combine(folder, "sub", "b.txt")));
+                }
             });
         }
 

@@ -24,13 +24,15 @@ namespace NorriTia.Tests
         }
 
         [Fact]
-        public void WrongMagicOrEmptyBufferGivesEmptyResult()
+        public void WrongMagicEmptyOrShortBufferGivesEmptyResult()
         {
             byte[] frame = SigmaMsgUtil.MaskMsg(SigmaMsgCmd.DeviceInfo, "x");
+            byte[] whole = SigmaMsgUtil.MaskMsg(SigmaMsgCmd.DeviceInfo, "xyz");
             frame[0] = 0x00;
 
             Assert.Empty(SigmaMsgUtil.ParseMsg(frame, frame.Length));
             Assert.Empty(SigmaMsgUtil.ParseMsg(new byte[0], 0));
+            Assert.Empty(SigmaMsgUtil.ParseMsg(whole, whole.Length - 1));
         }
     }
 }

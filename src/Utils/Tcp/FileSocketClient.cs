@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Web;
 using Newtonsoft.Json.Linq;
 
 namespace NorriTia.Utils.Tcp
@@ -18,8 +19,8 @@ namespace NorriTia.Utils.Tcp
         public void Initialize()
         {
             _clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            // 2 MB buffer; each chunk message must arrive whole in one Receive, since ParseMsg
-            // only sees what that one call returned.
+            // 2 MB buffer; a chunk message may arrive over several reads, or share one with the next,
+            // and SigmaMsgUtil.ReceiveFrame cuts each whole one out of it.
             _buffer = new byte[2 * 1024 * 1024];
             IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse("127.0.0.1"), TcpConst.TCP_PORT);
             try
@@ -38,6 +39,7 @@ namespace NorriTia.Utils.Tcp
             catch (Exception exp)
             {
                 Console.WriteLine($"[FileSocketClient] 连接服务器失败:\n" + exp.Message);
+                _clientSocket.Close();
                 // Rethrowing keeps the receive thread from starting when the connection fails.
                 throw exp;
             }
@@ -54,13 +56,15 @@ namespace NorriTia.Utils.Tcp
         private String apkName;
         private void OnReceiveMsg()
         {
+            int received = 0;
             while (true)
             {
                 try
                 {
-                    // Receive blocks until data arrives; 0 means the peer closed, which this loop
-                    // skips without ending.
-                    int result = this._clientSocket.Receive(this._buffer);
+                    // Blocks until a whole message has arrived; 0 means the peer closed, which ends
+                    // this loop and closes the socket.
+                    byte[] frame = SigmaMsgUtil.ReceiveFrame(this._clientSocket, this._buffer, ref received);
+                    int result = frame == null ? 0 : frame.Length;
                     if (result > 0)
                     {
                         // The buffer length is fixed at 2 MB here, so this check never skips.
@@ -70,7 +74,7 @@ namespace NorriTia.Utils.Tcp
                         }
                         try
                         {
-                            JObject msgResult = SigmaMsgUtil.ParseMsg(_buffer, result);
+                            JObject msgResult = SigmaMsgUtil.ParseMsg(frame, result);
                             Console.WriteLine($"[FileSocketClient] result={msgResult}");
                             if (msgResult.ContainsKey("command"))
                             {
@@ -89,7 +93,7 @@ namespace NorriTia.Utils.Tcp
                                     {
                                         continue;
                                     }
-                                    String messageStr = msgResult.GetValue("message").ToString();
+                                    String messageStr = HttpUtility.UrlDecode(msgResult.GetValue("message").ToString(), Encoding.UTF8);
                                     if (String.IsNullOrEmpty(messageStr))
                                     {
                                         continue;
@@ -115,10 +119,10 @@ namespace NorriTia.Utils.Tcp
                                         Console.WriteLine($"[FileSocketClient] invalid fileName={fileName}");
                                         continue;
                                     }
-                                    // Only the first chunk of a new file deletes an old copy;
-                                    // later chunks of the same name append, so chunks must come in
-                                    // order. The offset field is not used.
-                                    if (String.IsNullOrEmpty(apkName) || !apkName.Equals(fileName))
+                                    // The first chunk of a file (offset 0, or a new name) deletes an
+                                    // old copy; later chunks of the same name append, so chunks must
+                                    // come in order.
+                                    if (offset == 0 || String.IsNullOrEmpty(apkName) || !apkName.Equals(fileName))
                                     {//第一次收到
                                         if (System.IO.File.Exists(savePath))
                                             System.IO.File.Delete(savePath);
@@ -144,7 +148,7 @@ namespace NorriTia.Utils.Tcp
                                 {
                                     // Unlike command 7, a missing "message" key throws here and is
                                     // caught by the inner handler.
-                                    String messageStr = msgResult.GetValue("message").ToString();
+                                    String messageStr = HttpUtility.UrlDecode(msgResult.GetValue("message").ToString(), Encoding.UTF8);
                                   System.Console.WriteLine("[FileSocketClient] SYS_COMMAND_REQUEST_APK_INSTALL=" + messageStr);
                                     if (!String.IsNullOrEmpty(messageStr))
                                     {
@@ -163,15 +167,23 @@ namespace NorriTia.Utils.Tcp
                             Console.WriteLine(exp.ToString());
                         }
                     }
+                    else
+                    {
+                        this._clientSocket.Close();
+                        break;
+                    }
                 }
                 catch (Exception exp)
                 {
                     Console.WriteLine($"[FileSocketClient] 接收消息异常: " + exp.Message);
-                   // Closes the socket on a receive error; the rethrow then ends this background
-                   // thread.
-                   this._clientSocket.Shutdown(SocketShutdown.Both);
+                   // Closes the socket on a receive error and ends this background thread; a reset
+                   // socket is no longer connected, and Shutdown would throw.
+                   if (this._clientSocket.Connected)
+                   {
+                       this._clientSocket.Shutdown(SocketShutdown.Both);
+                   }
                    this._clientSocket.Dispose();
-                    throw exp;
+                    break;
                 }
             }
         }

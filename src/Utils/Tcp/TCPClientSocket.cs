@@ -30,6 +30,7 @@ namespace NorriTia.Utils.Tcp
             catch (Exception exp)
             {
                 Console.WriteLine($"[TCPClientSocket] 连接服务器失败:\n" + exp.Message);
+                _clientSocket.Close();
                 // On connect failure the exception is rethrown and no receive thread starts.
                 throw exp;
             }
@@ -47,8 +48,8 @@ namespace NorriTia.Utils.Tcp
                 while (true)
                 {
                     int result = this._clientSocket.Receive(this._buffer);
-                    // Zero bytes means the peer closed the connection, which ends the loop without
-                    // closing the socket.
+                    // Zero bytes means the peer closed the connection, which ends the loop and closes
+                    // the socket.
                     if (result <= 0)
                     {
                         break;
@@ -60,15 +61,18 @@ namespace NorriTia.Utils.Tcp
                         _onReceiveMsgCall(_buffer, result);
                     }
                 }
+                this._clientSocket.Close();
             }
             catch (Exception exp)
             {
                 Console.WriteLine($"[TCPClientSocket] 接收消息异常: " + exp.Message);
-                // Shutdown may itself throw if the socket is already closed, replacing the first
-                // exception.
-                this._clientSocket.Shutdown(SocketShutdown.Both);
+                // A reset socket is no longer connected, and Shutdown would throw. The exception is not
+                // rethrown: on this background thread it would end the whole process.
+                if (this._clientSocket.Connected)
+                {
+                    this._clientSocket.Shutdown(SocketShutdown.Both);
+                }
                 this._clientSocket.Dispose();
-                throw exp;
             }
         }
 

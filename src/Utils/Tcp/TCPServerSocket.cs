@@ -19,7 +19,6 @@ namespace NorriTia.Utils.Tcp
     {
         private Socket socketwatch;
         private ConcurrentDictionary<string, SocketInfo> clientSockets;
-        private byte[] receiveBuff = new byte[8192];
         private Action<string, string> _onReceiveMsgCall;
         private Timer _timer;
         private const int HeartbeatInterval = 10000;
@@ -51,7 +50,8 @@ namespace NorriTia.Utils.Tcp
                 }
                 catch (SocketException ex)
                 {
-                    Console.WriteLine("发生未知错误: " + ex.Message);
+                    Log.Error("[Tcp Server] Unable to bind to port " + (TcpConst.TCP_PORT + attempt) + ": " + ex.Message);
+                    _timer.Dispose();
                     return;
                 }
             }
@@ -120,9 +120,10 @@ namespace NorriTia.Utils.Tcp
 
         private void OnClientConnected()
         {
-            Socket clientsocket = null;
             while (true)
             {
+                Socket clientsocket = null;
+                string id = null;
                 try
                 {
                     clientsocket = socketwatch.Accept();
@@ -130,7 +131,7 @@ namespace NorriTia.Utils.Tcp
                     int port = (clientsocket.RemoteEndPoint as IPEndPoint).Port;
                     Log.Info(string.Format("[Tcp Server] Client successfully connected! ip={0} port={1}", ip, port));
                     //向连接列表添加新的连接
-                    string id = clientsocket.RemoteEndPoint.ToString();
+                    id = clientsocket.RemoteEndPoint.ToString();
 
                     SocketInfo socketInfo = new SocketInfo();
                     socketInfo.ID = id;
@@ -148,8 +149,12 @@ namespace NorriTia.Utils.Tcp
                 }
                 catch (Exception e)
                 {
+                    // Only this client is dropped; the loop goes on accepting the others.
                     Log.Error("[Tcp Server] Failed to listen to client messages: " + e.Message);
-                    break;
+                    if (id != null)
+                    {
+                        DisconnectSocket(id, clientsocket);
+                    }
                 }
             }
         }
@@ -158,6 +163,10 @@ namespace NorriTia.Utils.Tcp
         {
             SocketInfo socketInfo = info as SocketInfo;
             Socket socket = socketInfo.ClientSocket;
+            // Each client has its own buffer; bytes past a whole frame wait there for the rest of
+            // the next one.
+            byte[] receiveBuff = new byte[8192];
+            int received = 0;
             if (socket == null || socket.Connected == false)
             {
                 Log.Info(string.Format("[Tcp Server] Client {0} does not exist and will be removed.", socketInfo.ID));
@@ -173,12 +182,13 @@ namespace NorriTia.Utils.Tcp
                         DisconnectSocket(socketInfo.ID, socket);
                         break;
                     }
-                    int length = socket.Receive(receiveBuff);
+                    byte[] frame = SigmaMsgUtil.ReceiveFrame(socket, receiveBuff, ref received);
+                    int length = frame == null ? 0 : frame.Length;
                     if (length > 0 && receiveBuff.Length > 0)
                     {
                         try
                         {
-                            JObject result = SigmaMsgUtil.ParseMsg(receiveBuff, length);
+                            JObject result = SigmaMsgUtil.ParseMsg(frame, length);
                             parseMsg(result, socketInfo);
                         }
                         catch (Exception ex)
@@ -329,7 +339,7 @@ namespace NorriTia.Utils.Tcp
                     case (int)SigmaMsgCmd.TCP_UploadAndInstallApkReply:
                         //apk文件上传的回调函数
                         Console.WriteLine($"+++++++++++++apk 上传的回调+++++++++++++++++++ {msgJson}");
-                        if (msgJson.ContainsKey("fileName"))
+                        if (msgJson != null && msgJson.ContainsKey("fileName"))
                         {
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
@@ -390,7 +400,7 @@ namespace NorriTia.Utils.Tcp
                 }
                 if (_onReceiveMsgCall != null)
                 {
-                    this._onReceiveMsgCall(socketInfo.ID, msgJson.ToString());
+                    this._onReceiveMsgCall(socketInfo.ID, msgJson?.ToString());
                 }
             }
         }
@@ -436,7 +446,11 @@ namespace NorriTia.Utils.Tcp
         {
             if (socket != null)
             {
-                socket.Shutdown(SocketShutdown.Both);
+                // A reset or already closed socket is no longer connected, and Shutdown would throw.
+                if (socket.Connected)
+                {
+                    socket.Shutdown(SocketShutdown.Both);
+                }
                 socket.Close();
                 Log.Info(string.Format("[Tcp Server] Close the Client {0} Socket for the connection.", id));
             }
@@ -515,8 +529,8 @@ namespace NorriTia.Utils.Tcp
                                 {
                                     byte[] msgByte = Encoding.UTF8.GetBytes(msg);
                                     SendHandler(sktPair.Value.ID, sktPair.Value.ClientSocket, msgByte);
+                                    return true;
                                 }
-                                return true;
                             }
                         }
                     }
@@ -544,8 +558,8 @@ namespace NorriTia.Utils.Tcp
                             if (sktPair.Value.ClientSocket.Connected)
                             {
                                 SendHandler(sktPair.Value.ID, sktPair.Value.ClientSocket, msg);
+                                return true;
                             }
-                            return true;
                         }
                     }
                 }
@@ -571,7 +585,7 @@ namespace NorriTia.Utils.Tcp
         {
             foreach (var sktPair in clientSockets)
             {
-                if (sktPair.Value.ID.Contains(ip))
+                if (sktPair.Value.ID.StartsWith(ip + ":"))
                 {
                     this.SendMsgByID(sktPair.Value.ID, SigmaMsgUtil.MaskMsg(SigmaMsgCmd.DeviceInfo, ""));
                 }

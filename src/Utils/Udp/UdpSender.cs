@@ -77,7 +77,9 @@ namespace NorriTia.Utils.Udp
                         break;
                     }
                 }
-            }, cts.Token);
+                client.Close();
+            }, cts.Token).ContinueWith(task => Log.Error($"[Udp Sender] {ip} Failed to start sending.", task.Exception.InnerException),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }
