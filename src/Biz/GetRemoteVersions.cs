@@ -24,7 +24,7 @@ namespace NorriTia.Biz
             while (count < 3) {
                 receivedTime = Constants.getCurrentTimeMillis();
                 if (receivedTime - lastTime < timeout) {
-                    Thread.Sleep((int)(receivedTime - lastTime));
+                    Thread.Sleep((int)(timeout - (receivedTime - lastTime)));
                 } else {
                     lastTime = receivedTime;
                     if (StartRequestServer(out versions)) {

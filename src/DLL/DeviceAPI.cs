@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace NorriTia.DLL
 {
@@ -22,11 +23,11 @@ namespace NorriTia.DLL
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int DevicePackageInstall(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] string _path, [MarshalAs(UnmanagedType.LPStr)] string _opt);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int DeviceGetProperty(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] string _name, [MarshalAs(UnmanagedType.LPStr)] string _value, int size);
+        public static extern int DeviceGetProperty(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] string _name, [MarshalAs(UnmanagedType.LPStr)] StringBuilder _value, int size);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int DeviceGetError(uint DeviceHandle);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void DeviceDump(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] string _text, int size);
+        public static extern void DeviceDump(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder _text, int size);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void DeviceSetADBPath(uint DeviceHandle, [MarshalAs(UnmanagedType.LPStr)] string _path);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -117,7 +118,7 @@ namespace NorriTia.DLL
         /// </summary>
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int ADBShell(uint handle, [MarshalAs(UnmanagedType.LPStr)] string _serial, [MarshalAs(UnmanagedType.LPStr)] string _cmdline, [MarshalAs(UnmanagedType.LPStr)] string _input = null,
-            [MarshalAs(UnmanagedType.LPStr)] string _output = null, int output_size = 0, UInt64 _exitcode = 0, UInt64 _subexitcode = 0, uint options = 15);
+            [MarshalAs(UnmanagedType.LPStr)] StringBuilder _output = null, int output_size = 0, UInt64 _exitcode = 0, UInt64 _subexitcode = 0, uint options = 15);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr DeviceGetForwardFromPorts(uint DeviceHandle);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]

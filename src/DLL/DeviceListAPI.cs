@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace NorriTia.DLL
 {
@@ -41,7 +42,7 @@ namespace NorriTia.DLL
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void DeviceListClear(uint handle);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int DeviceListDump(uint handle, [MarshalAs(UnmanagedType.LPStr)] string _text, int size);
+        public static extern int DeviceListDump(uint handle, [MarshalAs(UnmanagedType.LPStr)] StringBuilder _text, int size);
         [DllImport("dll/DeviceManagerDll.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void DeviceListDumpLog(uint handle);
 
@@ -85,11 +86,11 @@ namespace NorriTia.DLL
         }
 
         /// <summary>
-        /// The size argument is forwarded as given; it is not checked against the length of the
-        /// passed string.
+        /// The buffer is grown to size first, so the native side can write that many characters.
         /// </summary>
-        int Dump(string _text, int size)
+        int Dump(StringBuilder _text, int size)
         {
+            _text.EnsureCapacity(size);
             return DeviceListDump(DeviceListHandle, _text, size);
         }
 

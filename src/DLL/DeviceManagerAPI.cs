@@ -179,8 +179,7 @@ namespace NorriTia.DLL
         }
         public DeviceManagerAPI()
         {
-            // The constructor already creates a handle; calling Create afterwards overwrites it
-            // without closing the earlier one.
+            // The constructor already creates a handle; calling Create afterwards closes it first.
             DeviceManagerHandle = DeviceManagerCreate();
             Log.Info("DMS initialization.");
         }
@@ -191,6 +190,10 @@ namespace NorriTia.DLL
         /// </summary>
         public int Create()
         {
+            if (DeviceManagerHandle != 0)
+            {
+                DeviceManagerClose(DeviceManagerHandle);
+            }
             DeviceManagerHandle = DeviceManagerCreate();
 
             if (DeviceManagerHandle == 0)
@@ -217,7 +220,7 @@ namespace NorriTia.DLL
         }
         /// <summary>
         /// Empty finalizer: DeviceManagerClose is never called from here, so the native handle is
-        /// released only through whatever the caller does.
+        /// released only by Stop or Create.
         /// </summary>
         ~DeviceManagerAPI()
         {
@@ -241,6 +244,7 @@ namespace NorriTia.DLL
         public int Stop()
         {
             DeviceManagerStop(DeviceManagerHandle);
+            DeviceManagerClose(DeviceManagerHandle);
 
             // Zeroing the handle means every later call on this instance passes 0 to the native
             // library until Create runs again.

@@ -45,8 +45,8 @@ namespace NorriTia.View
             // this gives Left 1515 and Top 835, a 5-pixel gap from the corner.
             Show();
             Rect workArea = SystemParameters.WorkArea;
-            double left = workArea.Width - ActualWidth - 5;
-            double top = workArea.Height - ActualHeight - 5;
+            double left = workArea.Right - ActualWidth - 5;
+            double top = workArea.Bottom - ActualHeight - 5;
             this.Left = left;
             this.Top = top;
         }

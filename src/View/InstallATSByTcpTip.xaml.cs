@@ -49,8 +49,8 @@ namespace NorriTia.View
             Show();
             Rect rect = SystemParameters.WorkArea;
 
-            double x = rect.Width - ActualWidth - 5;
-            double y = rect.Height - ActualHeight - 5;
+            double x = rect.Right - ActualWidth - 5;
+            double y = rect.Bottom - ActualHeight - 5;
 
             Left = x;
             Top = y;

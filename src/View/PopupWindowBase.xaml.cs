@@ -324,7 +324,8 @@ namespace NorriTia.View
         {
             // With no link subscriber, clicks on links and appended text do nothing.
             if (LinkEventHandler == null) { return; }
-            if (sender is Hyperlink)
+            // A piece without Info has no Tag and nothing to report.
+            if (sender is Hyperlink && ((Hyperlink)sender).Tag != null)
             {
                 Hyperlink link = (Hyperlink)sender;
                 OnLink(link.Tag.ToString());
@@ -334,7 +335,7 @@ namespace NorriTia.View
         private void TextBlock_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
             if (LinkEventHandler == null) { return; }
-            if (sender is TextBlock)
+            if (sender is TextBlock && ((TextBlock)sender).Tag != null)
             {
                 TextBlock link = (TextBlock)sender;
                 OnLink(link.Tag.ToString());
@@ -391,7 +392,7 @@ namespace NorriTia.View
         /// </summary>
         protected virtual void OnOk(object obj)
         {
-            OkEventHandler(obj);
+            OkEventHandler?.Invoke(obj);
         }
 
         protected virtual void OnCancel(object obj)

@@ -112,7 +112,7 @@ EXPORT int CDECL DeviceManagerStart(uint32_t handle, DeviceManagerCallback callb
     return 0;
 }
 
-/* Frees the handle; a report still pending from its thread is dropped. */
+/* A report still pending from its thread is dropped. */
 EXPORT int CDECL DeviceManagerStop(uint32_t handle)
 {
     Manager *m = manager_of(handle);
@@ -121,8 +121,18 @@ EXPORT int CDECL DeviceManagerStop(uint32_t handle)
         return -2;
     }
     m->started = 0;
-    m->used = 0;
     return 0;
+}
+
+/* Frees the handle. */
+EXPORT void CDECL DeviceManagerClose(uint32_t handle)
+{
+    Manager *m = manager_of(handle);
+    if (m != NULL)
+    {
+        m->started = 0;
+        m->used = 0;
+    }
 }
 
 /* No adb.exe is run, so the path is not kept. */

@@ -221,7 +221,7 @@ namespace NorriTia.Model.Ext
             "ToolTipVisibility",
             typeof(Visibility),
             typeof(PublicButtonsControl),
-            new PropertyMetadata(Visibility.Visible));
+            new PropertyMetadata(Visibility.Collapsed));
         #endregion
 
         #region 弧形字体
