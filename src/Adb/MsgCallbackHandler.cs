@@ -36,7 +36,7 @@ namespace NorriTia.Adb
                     // The low half of wParam holds the init state: 1 starting, 2 finished (then
                     // readiness is asked of the device), 5 terminated. Any other value is a
                     // failure, reported with the high-half result code.
-                    case 1295: // hidden var:UM_DEVICE_INIT
+                    case Constants.UM_DEVICE_INIT:
                         System.Console.Write("protocol >>> UM_DEVICE_INIT");
                         if (lParam != 0)
                         {
@@ -46,15 +46,15 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short wp = this.LOshort(wParam);
-                            if (wp == 1)
+                            if (wp == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.init", serial);
                             }
-                            else if (wp == 5)
+                            else if (wp == Constants.MSG_WPARAM_TERMINATED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.terminated", serial);
                             }
-                            else if (wp == 2)
+                            else if (wp == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 // Readiness decides both the text and the flag passed to
                                 // RemoveNeedInstallDevices on the next line. Each line queries the
@@ -71,7 +71,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1408: // hidden var:UM_MESSAGE_BOX
+                    case Constants.UM_MESSAGE_BOX:
                         System.Console.Write("protocol >>> UM_MESSAGE_BOX");
                         if (lParam != 0)
                         {
@@ -81,43 +81,43 @@ namespace NorriTia.Adb
                             short ws = this.LOshort(wParam);
                             switch (ws)
                             {
-                                case 7: // DMS_MB_ADB_CONFLICT
+                                case Constants.MSG_BOX_HOST_ADB_COLLISION: // DMS_MB_ADB_CONFLICT
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.adb.conflict", serial);
                                     break;
-                                case 10: // DMS_MB_USB_CONNECT_CONFIRM
+                                case Constants.MSG_BOX_HOST_USB_CONNECTION_CONFIRM: // DMS_MB_USB_CONNECT_CONFIRM
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.usb.connect.confirm", serial);
                                     break;
-                                case 11: // DMS_MB_ADB_CONNECT_CONFIRM
+                                case Constants.MSG_BOX_HOST_ADB_CONNECTION_CONFIRM: // DMS_MB_ADB_CONNECT_CONFIRM
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.adb.connect.confirm", serial);
                                     break;
-                                case 267: // DMS_MB_ADB_REQUEST_AUTH
+                                case Constants.MSG_BOX_DEVICE_ADB_STATUS_UNAUTHORIZED: // DMS_MB_ADB_REQUEST_AUTH
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.adb.request.auth", serial);
                                     break;
-                                case 263: // DMS_MB_SIMULATED_CONFIRM
+                                case Constants.MSG_BOX_DEVICE_ADB_SHELL_INPUT_ENABLE: // DMS_MB_SIMULATED_CONFIRM
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.simulated.confirm", serial);
                                     break;
-                                case 274: // DMS_MB_INSTALL_PERMISSION
+                                case Constants.MSG_BOX_DEVICE_INSTALL_FAILED_USER_RESTRICTED: // DMS_MB_INSTALL_PERMISSION
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.install.permission", serial);
                                     break;
-                                case 260: // DMS_MB_USB_DEBUG_REQUEST
+                                case Constants.MSG_BOX_DEVICE_USB_DEBUG_ENABLE: // DMS_MB_USB_DEBUG_REQUEST
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.usb.debug.request", serial);
                                     break;
-                                case 4: // DMS_MB_INSTALL_DRIVER
+                                case Constants.MSG_BOX_HOST_DRIVER_INSTALL_CONFIRM: // DMS_MB_INSTALL_DRIVER
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.install.driver", serial);
                                     break;
-                                case 265: // DMS_MB_DEVICE_OFFLINE
+                                case Constants.MSG_BOX_DEVICE_ADB_STATUS_OFFLINE: // DMS_MB_DEVICE_OFFLINE
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.device.offline", serial);
                                     break;
-                                case 5: // DMS_MB_ADB_INIT_ERROR
+                                case Constants.MSG_BOX_HOST_ADB_INIT_ERROR: // DMS_MB_ADB_INIT_ERROR
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.adb.init.error", serial);
                                     break;
-                                case 276: // DMS_MB_THREE_FINGER_DISABLE
+                                case Constants.MSG_BOX_DEVICE_THREE_FINGER_SCREENSHOT_DISABLE: // DMS_MB_THREE_FINGER_DISABLE
                                     log = pageHome.GetLangText("tcc.device.manager.message.box.device.three.finger.disable", serial);
                                     break;
                             }
                         }
                         break;
-                    case 1284: // hidden var:UM_USB_DEVICE_ARRIVAL
+                    case Constants.UM_USB_DEVICE_ARRIVAL:
                         System.Console.Write("protocol >>> UM_USB_DEVICE_ARRIVAL");
                         if (lParam != 0)
                         {
@@ -127,7 +127,7 @@ namespace NorriTia.Adb
                             log = pageHome.GetLangText("tcc.device.manager.message.usb.device.arrival", new object[] { GetVid(lParam), GetPid(lParam), serial }, serial);
                         }
                         break;
-                    case 1285: // hidden var:UM_USB_DEVICE_REMOVE
+                    case Constants.UM_USB_DEVICE_REMOVE:
                         System.Console.Write("protocol >>> UM_USB_DEVICE_REMOVE");
                         if (lParam != 0)
                         {
@@ -140,16 +140,16 @@ namespace NorriTia.Adb
                             ShowDeviceInfo(offline, serial, log);
                         }
                         break;
-                    case 1286: // hidden var:UM_USB_SCAN
+                    case Constants.UM_USB_SCAN:
                         System.Console.Write("protocol >>> UM_USB_SCAN");
                         if (lParam != 0)
                         {
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.usb.scan.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 // lParam packs two 16-bit counts. The low half is the first format
                                 // argument and the high half is the second. For example,
@@ -163,23 +163,23 @@ namespace NorriTia.Adb
                                     showLoading = false;
                                 }
                             }
-                            else if (ws == 4)
+                            else if (ws == Constants.MSG_WPARAM_FAILED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.usb.scan.failed", serial);
                             }
                         }
                         break;
-                    case 1283: // hidden var:UM_ADB_INIT
+                    case Constants.UM_ADB_INIT:
                         System.Console.Write("protocol >>> UM_ADB_INIT");
                         {
                             int wr = this.HIshort(wParam);
                             string ws_result = RetCodeToString(wr);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.init.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.init.completed", new object[] { pageHome.DefaultADBPath }, serial);
                             }
@@ -219,18 +219,18 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1289: // hidden var:UM_ADB_DRIVER_INST
+                    case Constants.UM_ADB_DRIVER_INST:
                         System.Console.Write("protocol >>> UM_ADB_DRIVER_INST");
                         if (lParam != 0)
                         {
                             int wr = this.HIshort(wParam);
                             string ws_result = RetCodeToString(wr);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.driver.inst.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.driver.inst.completed", serial);
                             }
@@ -240,21 +240,21 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1292: // hidden var:UM_ADB_SCAN
+                    case Constants.UM_ADB_SCAN:
                         // This block also runs without checking lParam. Scan counts come from
                         // lParam in the same way as in the USB scan case, and a zero high half
                         // leaves the loading page.
                         System.Console.Write("protocol >>> UM_ADB_SCAN");
                         {
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.scan.running", serial);
                                 // A scan in progress keeps the loading page. Any status that
                                 // reaches ShowAdbStateInfo with showLoading true shows that page.
                                 showLoading = true;
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.scan.completed", new object[] { lParam & 65535U, (lParam >> 16) & 65535U }, serial);
                                 if (((lParam >> 16) & 65535U) == 0)
@@ -269,19 +269,19 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1293: // hidden var:UM_ADB_FORWARD
+                    case Constants.UM_ADB_FORWARD:
                         System.Console.Write("protocol >>> UM_ADB_FORWARD");
                         if (lParam != 0)
                         {
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 // The low 16 bits of lParam are the only value shown in each
                                 // forward status. serial stays null, so these texts go to the
                                 // overall status.
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.running", new object[] { lParam & 65535U }, serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.completed", new object[] { lParam & 65535U }, serial);
                             }
@@ -291,7 +291,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1296: // hidden var:UM_PROPERTIES_INIT
+                    case Constants.UM_PROPERTIES_INIT:
                         System.Console.Write("protocol >>> UM_PROPERTIES_INIT");
                         if (lParam != 0)
                         {
@@ -299,11 +299,11 @@ namespace NorriTia.Adb
                             short wr = this.HIshort(wParam);
                             string ws_result = RetCodeToString(wr);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.properties.init.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.properties.init.completed", serial);
                             }
@@ -313,7 +313,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1306: // hidden var:UM_SERVICE_INSTALL
+                    case Constants.UM_SERVICE_INSTALL:
                         System.Console.Write("protocol >>> UM_SERVICE_INSTALL");
                         if (lParam != 0)
                         {
@@ -321,11 +321,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.install.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.install.completed", serial);
                                 // The end of an install is recorded in the log file, keyed by
@@ -338,7 +338,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1298: // hidden var:UM_DAEMON_INSTALL
+                    case Constants.UM_DAEMON_INSTALL:
                         System.Console.Write("protocol >>> UM_DAEMON_INSTALL");
                         if (lParam != 0)
                         {
@@ -346,11 +346,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.install.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.install.completed", serial);
                             }
@@ -360,7 +360,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1307: // hidden var:UM_SERVICE_START
+                    case Constants.UM_SERVICE_START:
                         System.Console.Write("protocol >>> UM_SERVICE_START");
                         if (lParam != 0)
                         {
@@ -368,11 +368,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.start.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.start.completed", serial);
                             }
@@ -382,7 +382,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1308: // hidden var:UM_SERVICE_SETUP
+                    case Constants.UM_SERVICE_SETUP:
                         System.Console.Write("protocol >>> UM_SERVICE_SETUP");
                         if (lParam != 0)
                         {
@@ -390,11 +390,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.setup.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.setup.completed", serial);
                             }
@@ -404,7 +404,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1310: // hidden var:UM_SERVICE_ACTIVE
+                    case Constants.UM_SERVICE_ACTIVE:
                         System.Console.Write("protocol >>> UM_SERVICE_ACTIVE");
                         if (lParam != 0)
                         {
@@ -412,11 +412,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.active.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.active.completed", serial);
                             }
@@ -426,7 +426,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1309: // hidden var:UM_SERVICE_RESTART
+                    case Constants.UM_SERVICE_RESTART:
                         System.Console.Write("protocol >>> UM_SERVICE_RESTART");
                         if (lParam != 0)
                         {
@@ -434,11 +434,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.restart.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.restart.completed", serial);
                             }
@@ -448,18 +448,18 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1297: // hidden var:UM_DAEMON_VERSION_CHECK
+                    case Constants.UM_DAEMON_VERSION_CHECK:
                         System.Console.Write("protocol >>> UM_DAEMON_VERSION_CHECK");
                         {
                             int wr = this.HIshort(wParam);
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.version.check.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.version.check.completed", serial);
                             }
@@ -469,7 +469,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1299: // hidden var:UM_DAEMON_START
+                    case Constants.UM_DAEMON_START:
                         System.Console.Write("protocol >>> UM_DAEMON_START");
                         if (lParam != 0)
                         {
@@ -477,11 +477,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.start.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon.start.completed", serial);
                             }
@@ -491,7 +491,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1305: // hidden var:UM_SERVICE_VERSION_CHECK
+                    case Constants.UM_SERVICE_VERSION_CHECK:
                         System.Console.Write("protocol >>> UM_SERVICE_VERSION_CHECK");
                         if (lParam != 0)
                         {
@@ -499,11 +499,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.version.check.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.service.version.check.completed", serial);
                             }
@@ -513,7 +513,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1302: // hidden var:UM_DAEMON2_START
+                    case Constants.UM_DAEMON2_START:
                         System.Console.Write("protocol >>> UM_DAEMON2_START");
                         if (lParam != 0)
                         {
@@ -521,11 +521,11 @@ namespace NorriTia.Adb
                             string ws_result = RetCodeToString(wr);
                             serial = GetUSBSerial(lParam);
                             short ws = this.LOshort(wParam);
-                            if (ws == 1)
+                            if (ws == Constants.MSG_WPARAM_RUNNING)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon2.start.running", serial);
                             }
-                            else if (ws == 2)
+                            else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
                                 log = pageHome.GetLangText("tcc.device.manager.message.daemon2.start.completed", serial);
                             }
@@ -535,7 +535,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1291: // hidden var:UM_ADB_DEVICE_REMOVE
+                    case Constants.UM_ADB_DEVICE_REMOVE:
                         System.Console.Write("protocol >>> UM_ADB_DEVICE_REMOVE");
                         if (lParam != 0)
                         {
@@ -545,7 +545,7 @@ namespace NorriTia.Adb
                             ShowDeviceInfo(offline, serial, log);
                         }
                         break;
-                    case 1294: // hidden var:UM_ADB_DEVICE_CHANGE
+                    case Constants.UM_ADB_DEVICE_CHANGE:
                         System.Console.Write("protocol >>> UM_ADB_DEVICE_CHANGE");
                         if (lParam != 0)
                         {
@@ -558,7 +558,7 @@ namespace NorriTia.Adb
                                 {
                                     uint hAdvDevice = DLL.DeviceListAPI.DeviceListGetByIndex(lParam, i);
                                     // Zero entries in the list are skipped.
-                                    if (hAdvDevice == (uint)0) { continue; }
+                                    if (hAdvDevice == 0) { continue; }
                                     serial = GetUSBSerial(hAdvDevice);
                                     // Checks run in this order: interface enabled, then driver
                                     // installed, then driver started. The first one that fails
@@ -574,7 +574,7 @@ namespace NorriTia.Adb
                             }
                         }
                         break;
-                    case 1287: // hidden var:UM_USB_DEVICE_CHANGE
+                    case Constants.UM_USB_DEVICE_CHANGE:
                         System.Console.Write("protocol >>> UM_USB_DEVICE_CHANGE");
                         if (lParam != 0)
                         {
@@ -584,7 +584,7 @@ namespace NorriTia.Adb
                                 for (int i = 0; i < num; i++)
                                 {
                                     uint hAdvDevice = DLL.DeviceListAPI.DeviceListGetByIndex(lParam, i);
-                                    if (hAdvDevice == (uint)0) { continue; }
+                                    if (hAdvDevice == 0) { continue; }
                                     serial = GetUSBSerial(hAdvDevice);
                                     log = !DLL.DeviceAPI.DeviceIsInterfaceEnabled(hAdvDevice) ? pageHome.GetLangText("tcc.device.manager.message.adb.device.change.adb.disabled", serial) : !DLL.DeviceAPI.DeviceIsDriverInstalled(hAdvDevice) ? pageHome.GetLangText("tcc.device.manager.message.adb.device.change.driver.not.inst", serial) : !DLL.DeviceAPI.DeviceIsDriverStarted(hAdvDevice) ? pageHome.GetLangText("tcc.device.manager.message.adb.device.change.driver.not.started", serial) : pageHome.GetLangText("tcc.device.manager.message.adb.device.change.driver.started", serial);
                                     ShowDeviceInfo(offline, serial, log);
@@ -662,63 +662,63 @@ namespace NorriTia.Adb
         /// </summary>
         private string RetCodeToString(int retcode)
         {
-            if (retcode == 0)
+            if (retcode == Constants.RETCODE_COMPLETED)
             {
                 return "completed";
             }
-            if (retcode == 1)
+            if (retcode == Constants.RETCODE_RUNNING)
             {
                 return "running";
             }
-            if (retcode == 2)
+            if (retcode == Constants.RETCODE_TIMEOUT)
             {
                 return "timeout";
             }
-            if (retcode == 3)
+            if (retcode == Constants.RETCODE_TERMINATED)
             {
                 return "teminated";
             }
-            if (retcode == -1)
+            if (retcode == Constants.RETCODE_ERROR)
             {
                 return "error";
             }
-            if (retcode == -2)
+            if (retcode == Constants.RETCODE_INVALID_PARAM)
             {
                 return "invalid parameter";
             }
-            if (retcode == -3)
+            if (retcode == Constants.RETCODE_MEMORY_NOT_ENOUGH)
             {
                 return "memory not enough";
             }
-            if (retcode == -4)
+            if (retcode == Constants.RETCODE_MAX_LIMIT)
             {
                 return "maximum limit";
             }
-            if (retcode == -5)
+            if (retcode == Constants.RETCODE_NOT_FOUND)
             {
                 return "not found";
             }
-            if (retcode == -6)
+            if (retcode == Constants.RETCODE_NOT_EXIST)
             {
                 return "not exist";
             }
-            if (retcode == -7)
+            if (retcode == Constants.RETCODE_ALREADY_EXIST)
             {
                 return "already exist";
             }
-            if (retcode == -8)
+            if (retcode == Constants.RETCODE_UNEXPECTED_INPUT)
             {
                 return "unexpected input";
             }
-            if (retcode == -9)
+            if (retcode == Constants.RETCODE_UNEXPECTED_OUTPUT)
             {
                 return "unexpected output";
             }
-            if (retcode == -10)
+            if (retcode == Constants.RETCODE_PROCESS_EXCEPTION)
             {
                 return "process exception";
             }
-            if (retcode == -11)
+            if (retcode == Constants.RETCODE_ABORT)
             {
                 return "abort";
             }
