@@ -94,8 +94,8 @@ namespace NorriTia.Utils
 
     public static byte[] MaskMsg(int command, string msg)
     {
-      string test = HttpUtility.UrlEncode(msg, Encoding.UTF8);
-      byte[] msgByte = Encoding.GetEncoding("UTF-8").GetBytes(test);
+      string encoded = HttpUtility.UrlEncode(msg, Encoding.UTF8);
+      byte[] msgByte = Encoding.GetEncoding("UTF-8").GetBytes(encoded);
 
       CustomMessageHeader header = new CustomMessageHeader();
       header.length = msgByte.Length;

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Web;
 using Newtonsoft.Json.Linq;
+using NorriTia.Model.Socket;
 
 namespace NorriTia.Utils.Tcp
 {
@@ -34,7 +35,7 @@ namespace NorriTia.Utils.Tcp
                 obj.Add("password", "123456");
                 obj.Add("mode", 1);
                 Console.WriteLine($"device >>>>>>>>>> {obj} ");
-                SendMsg(SigmaMsgUtil.MaskMsg(4, obj.ToString()));
+                SendMsg(SigmaMsgUtil.MaskMsg(CustomMessageHeader.SYS_COMMAND_RESPONSE_DEVICE_INFO, obj.ToString()));
             }
             catch (Exception exp)
             {
@@ -80,14 +81,14 @@ namespace NorriTia.Utils.Tcp
                             {
                                 int command = int.Parse(msgResult["command"].ToString());
                                 Console.WriteLine($"[FileSocketClient] command={command}");
-                                // Command 5 is answered with 6 and "success".
-                                if (command == 5)
+                                // A set-password request is answered with its reply and "success".
+                                if (command == CustomMessageHeader.SYS_COMMAND_REQUEST_SET_PASSWORD)
                                 {
                                     JObject obj = new JObject();
                                     obj.Add("data", "success");
-                                    SendMsg(SigmaMsgUtil.MaskMsg(6, obj.ToString()));
+                                    SendMsg(SigmaMsgUtil.MaskMsg(CustomMessageHeader.SYS_COMMAND_RESPONSE_SET_PASSWORD, obj.ToString()));
                                 }
-                                else if (command == 7)
+                                else if (command == CustomMessageHeader.SYS_COMMAND_REQUEST_FILE_TRANSFER)
                                 {
                                     if (!msgResult.ContainsKey("message"))
                                     {
@@ -140,13 +141,13 @@ namespace NorriTia.Utils.Tcp
                                     }
 
                                     //return data
-                                    JObject obj4 = new JObject();
-                                    obj4.Add("fileName", "xxx.apk");
-                                    SendMsg(SigmaMsgUtil.MaskMsg(8, obj4.ToString()));
+                                    JObject transferReply = new JObject();
+                                    transferReply.Add("fileName", "xxx.apk");
+                                    SendMsg(SigmaMsgUtil.MaskMsg(CustomMessageHeader.SYS_COMMAND_RESPONSE_FILE_TRANSFER, transferReply.ToString()));
                                 }
-                                else if (command == 9)
+                                else if (command == CustomMessageHeader.SYS_COMMAND_REQUEST_APK_INSTALL)
                                 {
-                                    // Unlike command 7, a missing "message" key throws here and is
+                                    // Unlike a file transfer, a missing "message" key throws here and is
                                     // caught by the inner handler.
                                     String messageStr = HttpUtility.UrlDecode(msgResult.GetValue("message").ToString(), Encoding.UTF8);
                                   System.Console.WriteLine("[FileSocketClient] SYS_COMMAND_REQUEST_APK_INSTALL=" + messageStr);
@@ -154,10 +155,10 @@ namespace NorriTia.Utils.Tcp
                                     {
                                         JObject message = JObject.Parse(messageStr);
                                         String name = message["name"].ToString();
-                                        JObject obj5 = new JObject();
-                                        obj5.Add("name", name);
-                                        obj5.Add("data", "success");
-                                        SendMsg(SigmaMsgUtil.MaskMsg(10, obj5.ToString()));//安装完成，返回
+                                        JObject installReply = new JObject();
+                                        installReply.Add("name", name);
+                                        installReply.Add("data", "success");
+                                        SendMsg(SigmaMsgUtil.MaskMsg(CustomMessageHeader.SYS_COMMAND_RESPONSE_APK_INSTALL, installReply.ToString()));//安装完成，返回
                                     }
                                 }
                             }

@@ -43,7 +43,7 @@ namespace NorriTia.Utils.Tcp
                     Log.Info($"[Tcp Server] Successfully bound to port: {endpoint.Port}");
                     break;
                 }
-                catch (SocketException ex) when (ex.ErrorCode == 10048)
+                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.AddressAlreadyInUse)
                 {
                     Log.Info($"[Tcp Server] Port {TcpConst.TCP_PORT + attempt} is occupied, trying the next port...");
                     attempt++;
@@ -88,8 +88,7 @@ namespace NorriTia.Utils.Tcp
                 {
                     if (curSocket.Connected == true)
                     {
-                        var pingMsg = "ping";
-                        SendHandler(pair.Value.ID, pair.Value.ClientSocket, SigmaMsgUtil.MaskMsg((int)SigmaMsgCmd.Heartbeat, pingMsg));
+                        SendHandler(pair.Value.ID, pair.Value.ClientSocket, SigmaMsgUtil.MaskMsg(SigmaMsgCmd.Heartbeat, "ping"));
                     }
                     else
                     {
@@ -232,7 +231,7 @@ namespace NorriTia.Utils.Tcp
                 JObject msgJson = (JObject)JsonConvert.DeserializeObject(msg);
                 switch (command)
                 {
-                    case (int)SigmaMsgCmd.DeviceInfoReply:
+                    case SigmaMsgCmd.DeviceInfoReply:
                         //接收来自客户端设备信息
                         Device device = new Device
                         {
@@ -272,7 +271,7 @@ namespace NorriTia.Utils.Tcp
                         socketInfo.Serial = device.Serial;
                         DeviceOnline(device);
                         break;
-                    case (int)SigmaMsgCmd.TCP_SetPasswordReply:
+                    case SigmaMsgCmd.TCP_SetPasswordReply:
                         //设置密码
                         if (msgJson != null && msgJson.ContainsKey("data"))
                         {
@@ -336,7 +335,7 @@ namespace NorriTia.Utils.Tcp
                             }
                         }
                         break;
-                    case (int)SigmaMsgCmd.TCP_UploadAndInstallApkReply:
+                    case SigmaMsgCmd.TCP_UploadAndInstallApkReply:
                         //apk文件上传的回调函数
                         Console.WriteLine($"+++++++++++++apk 上传的回调+++++++++++++++++++ {msgJson}");
                         if (msgJson != null && msgJson.ContainsKey("fileName"))
@@ -352,7 +351,7 @@ namespace NorriTia.Utils.Tcp
                             }));
                         }
                         break;
-                    case (int)SigmaMsgCmd.TCP_Install_Apk:
+                    case SigmaMsgCmd.TCP_Install_Apk:
                         //apk文件安装的回调函数
                         Console.WriteLine($"+++++++++++++apk 安装的回调+++++++++++++++++++ {msgJson}");
                         if (msgJson != null && msgJson.ContainsKey("data"))
@@ -456,11 +455,11 @@ namespace NorriTia.Utils.Tcp
             }
             if (clientSockets != null && clientSockets.ContainsKey(id))
             {
-                SocketInfo sockeInfo = null;
-                clientSockets.TryRemove(id, out sockeInfo);
-                if (sockeInfo != null)
+                SocketInfo socketInfo = null;
+                clientSockets.TryRemove(id, out socketInfo);
+                if (socketInfo != null)
                 {
-                    DeviceOffline(sockeInfo.Serial);
+                    DeviceOffline(socketInfo.Serial);
                 }
                 Log.Info(string.Format("[Tcp Server] Remove the stored Client {0} Socket object.", id));
             }
@@ -581,7 +580,7 @@ namespace NorriTia.Utils.Tcp
             this.SendMsgByID(id, SigmaMsgUtil.MaskMsg(SigmaMsgCmd.DeviceInfo, ""));
         }
 
-        public void GetDeviceInfoMsggToOne(string ip)
+        public void GetDeviceInfoMsgToOne(string ip)
         {
             foreach (var sktPair in clientSockets)
             {

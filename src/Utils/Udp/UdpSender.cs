@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using NorriTia.Common;
+using NorriTia.Model.Socket;
 using NorriTia.Utils.Tcp;
 
 namespace NorriTia.Utils.Udp
@@ -61,7 +62,7 @@ namespace NorriTia.Utils.Udp
                 Log.Info($"[Udp Sender] {ip} Send Message: {jObject}");
                 // The message is built once and the same bytes are resent every second, so a later
                 // change to the port is not announced.
-                byte[] buffer = SigmaMsgUtil.MaskMsg(1, jObject.ToString());
+                byte[] buffer = SigmaMsgUtil.MaskMsg(CustomMessageHeader.SYS_COMMAND_REQUEST_PC_INFO, jObject.ToString());
                 while (!cts.IsCancellationRequested)
                 {
                     try
