@@ -275,19 +275,19 @@ namespace NorriTia.Biz
             ExitWnd.ShowCenterOfOwner();
         }
 
-        private static PopupWindowBase TipWndWnd { get; set; }
+        private static PopupWindowBase TipWnd { get; set; }
 
         public static void ShowWndTip(Window parentWnd, bool success, string msg)
         {
-            if (TipWndWnd != null)
+            if (TipWnd != null)
             {
-                TipWndWnd.Close();
-                TipWndWnd = null;
+                TipWnd.Close();
+                TipWnd = null;
             }
-            TipWndWnd = new PopupWindowBase(300, parentWnd, success ? "Tip" : "Error",
+            TipWnd = new PopupWindowBase(300, parentWnd, success ? "Tip" : "Error",
                 new List<LinkMsg>() { new LinkMsg { Type = LinkMsgType.Str, Message = msg } },
                 PopupType.Normal, PopupButtonShowType.ShowOk);
-            TipWndWnd.ShowCenterOfOwner();
+            TipWnd.ShowCenterOfOwner();
         }
 
         private static PopupWindowBase SoftUpdatedWnd { get; set; }

@@ -59,7 +59,7 @@ namespace NorriTia.Utils
         {
           if (!string.IsNullOrEmpty(str))
           {
-            byte[] BEncrypted = BitStr_ToBytes2(str);
+            byte[] encryptedBytes = BitStr_ToBytes2(str);
             using (Aes aes = Aes.Create())
             {
               //用于对称算法的初始化向量,长度必须是128位
@@ -73,7 +73,7 @@ namespace NorriTia.Utils
               aes.Mode = CipherMode.ECB;
               aes.Padding = PaddingMode.PKCS7;
               aes.BlockSize = 128;
-              byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(BEncrypted, 0, BEncrypted.Length);
+              byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
               DecryptString = Encoding.UTF8.GetString(resultArray);
             }
           }
@@ -89,7 +89,7 @@ namespace NorriTia.Utils
         string EncryptString = string.Empty;
         if (!string.IsNullOrEmpty(str))
         {
-          byte[] BEncrypted = System.Text.Encoding.UTF8.GetBytes(str);
+          byte[] plainBytes = System.Text.Encoding.UTF8.GetBytes(str);
           using (Aes aes = Aes.Create())
           {
             //用于对称算法的初始化向量,长度必须是128位
@@ -103,15 +103,15 @@ namespace NorriTia.Utils
             aes.Mode = CipherMode.ECB;
             aes.Padding = PaddingMode.PKCS7;
             aes.BlockSize = 128;
-            byte[] resultArray = aes.CreateEncryptor().TransformFinalBlock(BEncrypted, 0, BEncrypted.Length);
+            byte[] resultArray = aes.CreateEncryptor().TransformFinalBlock(plainBytes, 0, plainBytes.Length);
             EncryptString = Convert.ToBase64String(resultArray, 0, resultArray.Length);
             Console.WriteLine("转换字符串1：" + EncryptString);
 
-            string ss = BitConverter.ToString(resultArray).ToLower().Replace("-", "");
-            Console.WriteLine("转换字符串2：" + ss);
-            byte[] bb = BitStr_ToBytes2(ss);
-            Console.WriteLine("转换字符串3：" + bb);
-            Console.WriteLine("转换字符串4：" + Convert.ToBase64String(bb));
+            string hex = BitConverter.ToString(resultArray).ToLower().Replace("-", "");
+            Console.WriteLine("转换字符串2：" + hex);
+            byte[] hexBytes = BitStr_ToBytes2(hex);
+            Console.WriteLine("转换字符串3：" + hexBytes);
+            Console.WriteLine("转换字符串4：" + Convert.ToBase64String(hexBytes));
           }
         }
         return EncryptString;
@@ -122,7 +122,7 @@ namespace NorriTia.Utils
         string DecryptString = string.Empty;
         if (!string.IsNullOrEmpty(str))
         {
-          byte[] BEncrypted = Convert.FromBase64String(str);
+          byte[] encryptedBytes = Convert.FromBase64String(str);
           using (Aes aes = Aes.Create())
           {
             //用于对称算法的初始化向量,长度必须是128位
@@ -136,7 +136,7 @@ namespace NorriTia.Utils
             aes.Mode = CipherMode.ECB;
             aes.Padding = PaddingMode.PKCS7;
             aes.BlockSize = 128;
-            byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(BEncrypted, 0, BEncrypted.Length);
+            byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
             DecryptString = Encoding.UTF8.GetString(resultArray);
           }
         }
@@ -148,7 +148,7 @@ namespace NorriTia.Utils
         string EncryptString = string.Empty;
         if (!string.IsNullOrEmpty(str) && !string.IsNullOrEmpty(aesKey))
         {
-          byte[] BEncrypted = System.Text.Encoding.UTF8.GetBytes(str);
+          byte[] plainBytes = System.Text.Encoding.UTF8.GetBytes(str);
           using (Aes aes = Aes.Create())
           {
             //用于对称算法的初始化向量,长度必须是128位
@@ -162,7 +162,7 @@ namespace NorriTia.Utils
             aes.Mode = CipherMode.ECB;
             aes.Padding = PaddingMode.PKCS7;
             aes.BlockSize = 128;
-            byte[] resultArray = aes.CreateEncryptor().TransformFinalBlock(BEncrypted, 0, BEncrypted.Length);
+            byte[] resultArray = aes.CreateEncryptor().TransformFinalBlock(plainBytes, 0, plainBytes.Length);
             EncryptString = Convert.ToBase64String(resultArray, 0, resultArray.Length);
           }
         }
@@ -174,7 +174,7 @@ namespace NorriTia.Utils
         string DecryptString = string.Empty;
         if (!string.IsNullOrEmpty(str) && !string.IsNullOrEmpty(aesKey))
         {
-          byte[] BEncrypted = Convert.FromBase64String(str);
+          byte[] encryptedBytes = Convert.FromBase64String(str);
           using (Aes aes = Aes.Create())
           {
             //用于对称算法的初始化向量,长度必须是128位
@@ -188,7 +188,7 @@ namespace NorriTia.Utils
             aes.Mode = CipherMode.ECB;
             aes.Padding = PaddingMode.PKCS7;
             aes.BlockSize = 128;
-            byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(BEncrypted, 0, BEncrypted.Length);
+            byte[] resultArray = aes.CreateDecryptor().TransformFinalBlock(encryptedBytes, 0, encryptedBytes.Length);
             DecryptString = Encoding.UTF8.GetString(resultArray);
           }
         }

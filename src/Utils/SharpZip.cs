@@ -16,9 +16,9 @@ namespace NorriTia.Utils
     {
       try
       {
-        FastZip fr = new FastZip();
-        fr.CreateEmptyDirectories = true;
-        fr.CreateZip(filename, directory, true, "");
+        FastZip fastZip = new FastZip();
+        fastZip.CreateEmptyDirectories = true;
+        fastZip.CreateZip(filename, directory, true, "");
         return true;
       }
       catch (Exception)
@@ -30,7 +30,7 @@ namespace NorriTia.Utils
 
     public static bool UnpackFiles(string file, string dir)
     {
-      ZipInputStream s = null;
+      ZipInputStream zipInput = null;
       FileStream streamWriter = null;
       try
       {
@@ -43,9 +43,9 @@ namespace NorriTia.Utils
         {
           root += Path.DirectorySeparatorChar;
         }
-        s = new ZipInputStream(File.OpenRead(file));
+        zipInput = new ZipInputStream(File.OpenRead(file));
         ZipEntry theEntry;
-        while ((theEntry = s.GetNextEntry()) != null)
+        while ((theEntry = zipInput.GetNextEntry()) != null)
         {
           string directoryName = Path.GetDirectoryName(theEntry.Name);
           string fileName = Path.GetFileName(theEntry.Name);
@@ -69,7 +69,7 @@ namespace NorriTia.Utils
             byte[] data = new byte[2048];
             while (true)
             {
-              size = s.Read(data, 0, data.Length);
+              size = zipInput.Read(data, 0, data.Length);
               if (size > 0)
               {
                 streamWriter.Write(data, 0, size);
@@ -82,7 +82,7 @@ namespace NorriTia.Utils
             streamWriter.Close();
           }
         }
-        s.Close();
+        zipInput.Close();
         return true;
       }
       catch (Exception)
@@ -93,8 +93,8 @@ namespace NorriTia.Utils
       {
         if (streamWriter != null)
           streamWriter.Close();
-        if (s != null)
-          s.Close();
+        if (zipInput != null)
+          zipInput.Close();
       }
     }
 
