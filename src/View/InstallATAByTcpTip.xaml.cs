@@ -45,10 +45,8 @@ namespace NorriTia.View
             // this gives Left 1515 and Top 835, a 5-pixel gap from the corner.
             Show();
             Rect workArea = SystemParameters.WorkArea;
-            double left = workArea.Right - ActualWidth - 5;
-            double top = workArea.Bottom - ActualHeight - 5;
-            this.Left = left;
-            this.Top = top;
+            this.Left = workArea.Right - ActualWidth - 5;
+            this.Top = workArea.Bottom - ActualHeight - 5;
         }
 
         /// <summary>

@@ -49,11 +49,8 @@ namespace NorriTia.View
             Show();
             Rect rect = SystemParameters.WorkArea;
 
-            double x = rect.Right - ActualWidth - 5;
-            double y = rect.Bottom - ActualHeight - 5;
-
-            Left = x;
-            Top = y;
+            Left = rect.Right - ActualWidth - 5;
+            Top = rect.Bottom - ActualHeight - 5;
         }
 
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

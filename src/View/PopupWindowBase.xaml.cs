@@ -435,10 +435,8 @@ namespace NorriTia.View
             Show();
             Rect workAreaSize = SystemParameters.WorkArea;
 
-            double xLeft = workAreaSize.Width - this.ActualWidth - 5;
-            double yTop = workAreaSize.Height - this.ActualHeight - 5;
-            Left = xLeft;
-            Top = yTop;
+            Left = workAreaSize.Width - this.ActualWidth - 5;
+            Top = workAreaSize.Height - this.ActualHeight - 5;
         }
 
         /// <summary>

@@ -74,10 +74,8 @@ namespace NorriTia.View
             // is shown. A 1920x1040 work area and a 400x200 window give Left 1515 and Top 835.
             Show();
             Rect workArea = SystemParameters.WorkArea;
-            double left = workArea.Width - ActualWidth - 5;
-            double top = workArea.Height - ActualHeight - 5;
-            this.Left = left;
-            this.Top = top;
+            this.Left = workArea.Width - ActualWidth - 5;
+            this.Top = workArea.Height - ActualHeight - 5;
         }
 
         /// <summary>

@@ -52,10 +52,8 @@ namespace NorriTia.View
                 // SizeToContent has measured the window.
                 Show();
                 Rect workArea = SystemParameters.WorkArea;
-                double left = workArea.Width - ActualWidth - 5;
-                double top = workArea.Height - ActualHeight - 5;
-                this.Left = left;
-                this.Top = top;
+                this.Left = workArea.Width - ActualWidth - 5;
+                this.Top = workArea.Height - ActualHeight - 5;
             }
         }
 
