@@ -154,10 +154,10 @@ namespace NorriTia.Adb
                                 // lParam packs two 16-bit counts. The low half is the first format
                                 // argument and the high half is the second. For example,
                                 // 0x00030002 gives 2 and 3.
-                                log = pageHome.GetLangText("tcc.device.manager.message.usb.scan.completed", new object[] { lParam & 65535U, (lParam >> 16) & 65535U }, serial);
+                                log = pageHome.GetLangText("tcc.device.manager.message.usb.scan.completed", new object[] { lParam & ushort.MaxValue, (lParam >> 16) & ushort.MaxValue }, serial);
                                 // When the high-half count is zero, the message becomes "no device
                                 // found" and the loading page is replaced by the device list.
-                                if (((lParam >> 16) & 65535U) == 0)
+                                if (((lParam >> 16) & ushort.MaxValue) == 0)
                                 {
                                     log = pageHome.GetLangText("tcc.device.manager.message.usb.scan.nofound", serial);
                                     showLoading = false;
@@ -256,8 +256,8 @@ namespace NorriTia.Adb
                             }
                             else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
-                                log = pageHome.GetLangText("tcc.device.manager.message.adb.scan.completed", new object[] { lParam & 65535U, (lParam >> 16) & 65535U }, serial);
-                                if (((lParam >> 16) & 65535U) == 0)
+                                log = pageHome.GetLangText("tcc.device.manager.message.adb.scan.completed", new object[] { lParam & ushort.MaxValue, (lParam >> 16) & ushort.MaxValue }, serial);
+                                if (((lParam >> 16) & ushort.MaxValue) == 0)
                                 {
                                     log = pageHome.GetLangText("tcc.device.manager.message.adb.scan.nofound", serial);
                                     showLoading = false;
@@ -279,15 +279,15 @@ namespace NorriTia.Adb
                                 // The low 16 bits of lParam are the only value shown in each
                                 // forward status. serial stays null, so these texts go to the
                                 // overall status.
-                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.running", new object[] { lParam & 65535U }, serial);
+                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.running", new object[] { lParam & ushort.MaxValue }, serial);
                             }
                             else if (ws == Constants.MSG_WPARAM_COMPLETED)
                             {
-                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.completed", new object[] { lParam & 65535U }, serial);
+                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.completed", new object[] { lParam & ushort.MaxValue }, serial);
                             }
                             else
                             {
-                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.failed", new object[] { lParam & 65535U }, serial);
+                                log = pageHome.GetLangText("tcc.device.manager.message.adb.forward.failed", new object[] { lParam & ushort.MaxValue }, serial);
                             }
                         }
                         break;
